@@ -29,10 +29,10 @@ namespace midalia
 			{
 				// Reads the runtime path from settings, falling back to "mono". This needs cxmlini
 				// and mglobal assigned before IsWindows is set.
+				pIsWindows = value;
 				String mpath = "";
 				cxmlini.GetSettings(mglobal.XMLPath(), "settings", "mono_path", "mono", ref mpath);
 				MonoPath = mpath;
-				pIsWindows = value;
 			}
 		}
 		public static int gEditors { get => pEditors; set => pEditors = value; }

@@ -441,7 +441,8 @@ namespace midalia
                 sUserPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             
                 if (!sUserPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                    sUserPath += Path.DirectorySeparatorChar + "marcedit" + Path.DirectorySeparatorChar;
+                    sUserPath += Path.DirectorySeparatorChar;
+                sUserPath += "marcedit" + Path.DirectorySeparatorChar;
 
                 if (Directory.Exists(sUserPath) == false)
                 {
@@ -507,10 +508,10 @@ namespace midalia
             studentsFile = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader objReader;
             objReader = new StreamReader(studentsFile, System.Text.Encoding.GetEncoding(1252));
-            objReader.Read(sBRADATRO, 0, 4096);
+            int iRead = objReader.Read(sBRADATRO, 0, 4096);
             objReader.Close();
             studentsFile.Close();
-            string buff = new string(sBRADATRO);
+            string buff = new string(sBRADATRO, 0, iRead);
             if (buff.IndexOf("=LDR") > -1 || buff.IndexOf("=000") > -1 || buff.IndexOf("=ldr") > -1)
             {
                 return true;
@@ -822,7 +823,6 @@ namespace midalia
 
         public string UnEscapeString(string s)
         {
-            s = s.Replace("%25", "%");
             s = s.Replace("%2F", "/");
             s = s.Replace("%3F", "?");
             s = s.Replace("%23", "#");
@@ -832,6 +832,7 @@ namespace midalia
             s = s.Replace("%3B", ";");
             s = s.Replace("%20", " ");
             s = s.Replace("%2B", "+");
+            s = s.Replace("%25", "%");
             return s;
         }
 
