@@ -57,6 +57,7 @@ namespace midalia
 				// Scale factor relative to the 96 DPI baseline, so 144 DPI gives 1.5 and 96 DPI
 				// gives 1.
 				DPI_MOD = g.DpiX / 96;
+				g.Dispose();
 			}
 		}
 

@@ -137,10 +137,10 @@ namespace midalia
             string LongPath = "";
             if (filesCollection.Length > 0)
             {
-                LongPath = System.IO.Path.GetFileNameWithoutExtension(filesCollection[0]);
+                LongPath = System.IO.Path.GetFullPath(filesCollection[0]);
             }
-            
-            LongPath = System.IO.Path.GetFullPath(shortName);
+            else
+                LongPath = System.IO.Path.GetFullPath(shortName);
 
             return LongPath;
         }
@@ -224,10 +224,10 @@ namespace midalia
 
         public void RaiseError(CompilerError e)
         {
-            string serrtext = cglobal.cxmlini.LoadDictionary(cglobal.objDoc, "messages", "general/general_error", "Error Number: " + e.ToString() + Environment.NewLine + "Error Message: " +
+            string serrtext = cglobal.cxmlini.LoadDictionary(cglobal.objDoc, "messages", "general/general_error", "Error Number: " + e.ErrorNumber + Environment.NewLine + "Error Message: " +
                 e.ErrorText + Environment.NewLine + "Line Number: " + e.Line);
 
-            serrtext = serrtext.Replace("{error_number}", e.ToString()).Replace("{newline}", Environment.NewLine).Replace("{error_message}", e.ErrorText).Replace("{line_number}", e.Line.ToString());
+            serrtext = serrtext.Replace("{error_number}", e.ErrorNumber).Replace("{newline}", Environment.NewLine).Replace("{error_message}", e.ErrorText).Replace("{line_number}", e.Line.ToString());
 
 
 
@@ -236,10 +236,10 @@ namespace midalia
 
         public int RaiseError(CompilerError e, MessageBoxButtons s)
         {
-            string serrtext = cglobal.cxmlini.LoadDictionary(cglobal.objDoc, "messages", "general/general_error", "Error Number: " + e.ToString() + Environment.NewLine + "Error Message: " +
+            string serrtext = cglobal.cxmlini.LoadDictionary(cglobal.objDoc, "messages", "general/general_error", "Error Number: " + e.ErrorNumber + Environment.NewLine + "Error Message: " +
                 e.ErrorText + Environment.NewLine + "Line Number: " + e.Line);
 
-            serrtext = serrtext.Replace("{error_number}", e.ToString()).Replace("{newline}", Environment.NewLine).Replace("{error_message}", e.ErrorText).Replace("{line_number}", e.Line.ToString());
+            serrtext = serrtext.Replace("{error_number}", e.ErrorNumber).Replace("{newline}", Environment.NewLine).Replace("{error_message}", e.ErrorText).Replace("{line_number}", e.Line.ToString());
 
             MessageBox.Show(serrtext, cglobal.cxmlini.LoadDictionary(cglobal.objDoc, "messages", "general/header", "BradatroEdit.NET"), s);
 
@@ -486,7 +486,7 @@ namespace midalia
         {
             char[] sBRADATRO = new char[1024];
             System.IO.Stream studentsFile;
-            studentsFile = new System.IO.FileStream(sSource, System.IO.FileMode.Open);
+            studentsFile = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader objReader;
             objReader = new StreamReader(studentsFile, System.Text.Encoding.GetEncoding(1252));
             objReader.Read(sBRADATRO, 0, 1024);
@@ -539,7 +539,7 @@ namespace midalia
         public bool IsBRADATROStream(string sSource)
         {
             for (int i = 0; i < 5; i++)
-                if (!char.IsNumber(sSource[i])) return false;
+                if (i >= sSource.Length || !char.IsNumber(sSource[i])) return false;
 
 
             return true;
@@ -659,6 +659,7 @@ namespace midalia
             System.IO.Stream studentsFile = executingAssembly.GetManifestResourceStream(sFile);
             System.IO.StreamReader objReader = new StreamReader(studentsFile);
             string buff = objReader.ReadToEnd();
+            objReader.Close();
             return buff;
         }
 
@@ -735,6 +736,7 @@ namespace midalia
                     {
                         Graphics graph = fm.CreateGraphics();
                         SizeF size = graph.MeasureString("File", fm.Font);
+                        graph.Dispose();
                         float height = size.Height + (float)(size.Height * .25);
                         ctl.Height = (int)height + 3;
                     }
@@ -778,7 +780,7 @@ namespace midalia
             else
             {
                 Process theProc = new Process();
-                theProc.StartInfo.Arguments = spath;
+                theProc.StartInfo.Arguments = "\"" + spath + "\"";
                 theProc.StartInfo.FileName = cglobal.MonoPath;
 
                 theProc.Start();

@@ -95,7 +95,7 @@ public class MessageTests
             Exception ex = new Exception("boom") { Source = "here" };
             Assert.Equal(new[] { "Head", "boom from here" + Environment.NewLine + "." }, Host.Message(() => cglobal.mglobal.RaiseError(ex)));
             CompilerError err = new CompilerError("a.cs", 3, 5, "CS0103", "no name");
-            Assert.Equal(new[] { "Head", err + "|no name|3" }, Host.Message(() => cglobal.mglobal.RaiseError(err)));
+            Assert.Equal(new[] { "Head", "CS0103|no name|3" }, Host.Message(() => cglobal.mglobal.RaiseError(err)));
             Assert.Equal(new[] { "Head", "note" }, Host.Message(() => cglobal.mglobal.RaiseMessage("note")));
         }
         finally
@@ -113,7 +113,7 @@ public class MessageTests
         {
             CompilerError err = new CompilerError("a.cs", 3, 5, "CS0103", "no name");
             int iResult = 0;
-            Assert.Equal(new[] { "BradatroEdit.NET", "Error Number: " + err + Environment.NewLine + "Error Message: no name" + Environment.NewLine + "Line Number: 3" },
+            Assert.Equal(new[] { "BradatroEdit.NET", "Error Number: CS0103" + Environment.NewLine + "Error Message: no name" + Environment.NewLine + "Line Number: 3" },
                 Host.Message(() => iResult = cglobal.mglobal.RaiseError(err, MessageBoxButtons.OKCancel)));
             Assert.Equal(1, iResult);
             Assert.Equal(new[] { "BradatroEdit.NET", "Exception Message: boom" + Environment.NewLine + "Exception Source: " },
@@ -214,7 +214,8 @@ public class FileTests
         File.WriteAllText(sDir + "/a.mrk", "=LDR  00714cam  2200205 a 4500\n=001  1\n");
         File.WriteAllText(sDir + "/blank.mrk", "  \n");
         File.WriteAllText(sDir + "/a.txt", "0071x text");
-        Assert.True(m.IsBRADATRO(sDir + "/a.mrc"));
+        using (new FileStream(sDir + "/a.mrc", FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.True(m.IsBRADATRO(sDir + "/a.mrc"));
         Assert.False(m.IsBRADATRO(sDir + "/a.txt"));
         Assert.True(m.IsMnemonicFile(sDir + "/a.mrk"));
         Assert.True(m.IsMnemonicFile(sDir + "/blank.mrk"));
