@@ -14,9 +14,7 @@ namespace midalia
 
             XmlDocument objDoc = new XmlDocument();
             objDoc.Load(sPath);
-            XmlNode objNode = objDoc.DocumentElement.SelectSingleNode(sSection + "/" + sKey);
-            if (objNode != null)
-                sValue = objNode.InnerText;
+            sValue = LoadDictionary(objDoc, sSection, sKey, sDefault);
         }
 
         public string LoadDictionary(XmlDocument objDoc, string sSection, string sPath, string sDefault)
