@@ -529,9 +529,9 @@ namespace midalia
         {
             if (s.IndexOf("bradatro:") > -1)
                 return true;
-            else if (s.IndexOf("http://www.loc.gov/standards/marcxml/schema/BRADATRO21slim.xsd") > -1)
+            else if (s.IndexOf("http://www.loc.gov/standards/marcxml/schema/MARC21slim.xsd") > -1)
                 return true;
-            else if (s.IndexOf("http://www.loc.gov/BRADATRO21/slim") > -1)
+            else if (s.IndexOf("http://www.loc.gov/MARC21/slim") > -1)
                 return true;
             return false;
         }

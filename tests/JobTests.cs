@@ -225,7 +225,7 @@ public class FileTests
         Assert.True(m.IsMnemonicStream("x\n=000  y"));
         Assert.True(m.IsMnemonicStream(""));
         Assert.False(m.IsMnemonicStream("text"));
-        Assert.True(m.IsMARCXML("<collection xmlns=\"http://www.loc.gov/BRADATRO21/slim\"/>"));
+        Assert.True(m.IsMARCXML("<collection xmlns=\"http://www.loc.gov/MARC21/slim\"/>"));
         Assert.True(m.IsMARCXML("<bradatro:record/>"));
         Assert.False(m.IsMARCXML("<collection/>"));
         Assert.True(m.FindFile(sDir + "/a.mrc"));
