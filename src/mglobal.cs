@@ -485,14 +485,14 @@ namespace midalia
         public bool IsBRADATRO(string sSource)
         {
             char[] sBRADATRO = new char[1024];
-            System.IO.Stream studentsFile;
-            studentsFile = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            System.IO.Stream objStream;
+            objStream = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader objReader;
-            objReader = new StreamReader(studentsFile, System.Text.Encoding.GetEncoding(1252));
+            objReader = new StreamReader(objStream, System.Text.Encoding.GetEncoding(1252));
             objReader.Read(sBRADATRO, 0, 1024);
 
             objReader.Close();
-            studentsFile.Close();
+            objStream.Close();
 
             for (int i = 0; i < 5; i++)
                 if (!char.IsNumber(sBRADATRO[i])) return false;
@@ -504,13 +504,13 @@ namespace midalia
         public bool IsMnemonicFile(string sSource)
         {
             char[] sBRADATRO = new char[4096];
-            System.IO.Stream studentsFile;
-            studentsFile = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            System.IO.Stream objStream;
+            objStream = new System.IO.FileStream(sSource, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader objReader;
-            objReader = new StreamReader(studentsFile, System.Text.Encoding.GetEncoding(1252));
+            objReader = new StreamReader(objStream, System.Text.Encoding.GetEncoding(1252));
             int iRead = objReader.Read(sBRADATRO, 0, 4096);
             objReader.Close();
-            studentsFile.Close();
+            objStream.Close();
             string buff = new string(sBRADATRO, 0, iRead);
             if (buff.IndexOf("=LDR") > -1 || buff.IndexOf("=000") > -1 || buff.IndexOf("=ldr") > -1)
             {
@@ -647,17 +647,16 @@ namespace midalia
         public void LoadEmbeddedImage(PictureBox objBox, string simage)
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            System.IO.Stream studentsFile = executingAssembly.GetManifestResourceStream(simage);
-            System.IO.StreamReader objReader = new StreamReader(studentsFile);
-            Image img = Image.FromStream(studentsFile);
+            System.IO.Stream objStream = executingAssembly.GetManifestResourceStream(simage);
+            Image img = Image.FromStream(objStream);
             objBox.Image = img;
         }
 
         public string LoadEmbeddedFile(string sFile)
         {
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            System.IO.Stream studentsFile = executingAssembly.GetManifestResourceStream(sFile);
-            System.IO.StreamReader objReader = new StreamReader(studentsFile);
+            System.IO.Stream objStream = executingAssembly.GetManifestResourceStream(sFile);
+            System.IO.StreamReader objReader = new StreamReader(objStream);
             string buff = objReader.ReadToEnd();
             objReader.Close();
             return buff;
