@@ -82,9 +82,9 @@ namespace midalia
 			{
 				try
 				{
-					if (System.IO.File.Exists((String)file))
+					if (System.IO.File.Exists(file))
 					{
-						System.IO.File.Delete((String)file);
+						System.IO.File.Delete(file);
 					}
 				}
 				catch (Exception)

@@ -547,14 +547,13 @@ namespace midalia
 
         public bool IsMnemonicStream(string sSource)
         {
-            string buff = sSource;
-            if (buff.IndexOf("=LDR") > -1 || buff.IndexOf("=000") > -1 || buff.IndexOf("=ldr") > -1)
+            if (sSource.IndexOf("=LDR") > -1 || sSource.IndexOf("=000") > -1 || sSource.IndexOf("=ldr") > -1)
             {
                 return true;
             }
             else
             {
-                if (buff.Trim().Length > 0)
+                if (sSource.Trim().Length > 0)
                     return false;
                 else
                     return true;
@@ -570,11 +569,11 @@ namespace midalia
         {
             string sfont = "";
             cglobal.cxmlini.GetSettings(cglobal.mglobal.XMLPath(), "settings", "font_name", "Arial Unicode MS", ref sfont);
-            Font newFont = new Font("Arial", 10);
+            Font newFont;
 
             if (objMenu != null)
             {
-                newFont = new Font(sfont, (float)objMenu.Font.Size,objMenu.Font.Style,objMenu.Font.Unit);
+                newFont = new Font(sfont, objMenu.Font.Size,objMenu.Font.Style,objMenu.Font.Unit);
                 objMenu.Font = newFont;
             }
         }
@@ -587,7 +586,7 @@ namespace midalia
             {
                
                 cglobal.cxmlini.GetSettings(cglobal.mglobal.XMLPath(), "settings", "font_name", "Arial Unicode MS", ref sfont);
-                Font newFont = new Font("Arial", 10);
+                Font newFont;
                 for (int i = 0; i < objForm.Controls.Count; i++)
                 {
                     if (objForm.Controls[i].GetType().ToString().ToLower() == "system.windows.forms.panel")
@@ -596,7 +595,7 @@ namespace midalia
 
                         for (int a = 0; a < ctl.Controls.Count; a++)
                         {
-                            newFont = new Font(sfont, (float)ctl.Controls[a].Font.Size,ctl.Controls[a].Font.Style,ctl.Controls[a].Font.Unit);
+                            newFont = new Font(sfont, ctl.Controls[a].Font.Size,ctl.Controls[a].Font.Style,ctl.Controls[a].Font.Unit);
                             ctl.Controls[a].Font = newFont;
                         }
                     }
@@ -606,13 +605,13 @@ namespace midalia
 
                         for (int a = 0; a < ctl.Controls.Count; a++)
                         {
-                            newFont = new Font(sfont, (float)ctl.Controls[a].Font.Size,ctl.Controls[a].Font.Style,ctl.Controls[a].Font.Unit);
+                            newFont = new Font(sfont, ctl.Controls[a].Font.Size,ctl.Controls[a].Font.Style,ctl.Controls[a].Font.Unit);
                             ctl.Controls[a].Font = newFont;
                         }
                     }
                     else
                     {
-                     newFont = new Font(sfont, (float)objForm.Controls[i].Font.Size, objForm.Controls[i].Font.Style, objForm.Controls[i].Font.Unit);
+                     newFont = new Font(sfont, objForm.Controls[i].Font.Size, objForm.Controls[i].Font.Style, objForm.Controls[i].Font.Unit);
                      objForm.Controls[i].Font = newFont;
                     }
 
@@ -620,7 +619,7 @@ namespace midalia
                 }
                 if (objMenu != null)
                 {
-                    newFont = new Font(sfont, (float)objMenu.Font.Size, objMenu.Font.Style, objMenu.Font.Unit);
+                    newFont = new Font(sfont, objMenu.Font.Size, objMenu.Font.Style, objMenu.Font.Unit);
                     objMenu.Font = newFont;
                 }
             }
@@ -819,7 +818,7 @@ namespace midalia
                 }
                 return true;
             }
-            catch (Exception ex) { return false; }
+            catch (Exception) { return false; }
         }
 
         public string UnEscapeString(string s)
