@@ -680,17 +680,17 @@ namespace midalia
             if (sPointSize == "9")
                 return;
 
-            float intPointSize;
+            float fPointSize;
             try
             {
-                intPointSize = (float)Convert.ToDouble(sPointSize);
+                fPointSize = (float)Convert.ToDouble(sPointSize);
             }
             catch
             {
-                intPointSize = 9;
+                fPointSize = 9;
             }
 
-            ctr.Font = new System.Drawing.Font(ctr.Font.FontFamily, intPointSize);
+            ctr.Font = new System.Drawing.Font(ctr.Font.FontFamily, fPointSize);
 
             foreach (Control ctl in ctr.Controls)
             {
@@ -713,20 +713,20 @@ namespace midalia
                     return;
 
                 fm.AutoScaleMode = AutoScaleMode.Font;
-                float intPointSize;
+                float fPointSize;
 
                 try
                 {
-                    intPointSize = (float)Convert.ToDouble(sPointSize);
+                    fPointSize = (float)Convert.ToDouble(sPointSize);
                 }
                 catch
                 {
                     
-                    intPointSize = 9;
+                    fPointSize = 9;
                     return;
                 }
 
-                fm.Font = new System.Drawing.Font(fm.Font.FontFamily, intPointSize);
+                fm.Font = new System.Drawing.Font(fm.Font.FontFamily, fPointSize);
                 fm.SuspendLayout();
                 foreach (Control ctl in fm.Controls)
                 {
